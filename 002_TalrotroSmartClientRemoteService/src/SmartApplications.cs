@@ -102,9 +102,9 @@ namespace Talrotro.SmartClient.RemoteServices
                         foreach (BlpApplication appInfo in appInfos)
                         {
                             var data = MetadataCache.GetData(appInfo);
-                            // The `as T` cast drops apps whose factory builds another subclass.
-                            // Apps returned for other types are skipped this way.
-                            var app = _factory(data, 0) as T;
+                            // The cache also returns the apps of other types loaded so far; they
+                            // are skipped.
+                            var app = appInfo.AppType == _type ? _factory(data, 0) as T : null;
                             if (app != null)
                                 _applications[appInfo.ProgId.ToLower()] = app;
                         }
@@ -123,9 +123,9 @@ namespace Talrotro.SmartClient.RemoteServices
                     object[,] data = MetadataCache.Current.FindApplicationData(progId);
                     if (data == null) 
                         return null;
-                    // FindApplicationData is not type-filtered, so an app of another type makes
-                    // the cast yield null. That null is returned and not cached.
-                    var app = _factory(data, 0) as T;
+                    // FindApplicationData is not type-filtered, so an app of another type yields
+                    // null. That null is returned and not cached.
+                    var app = (short)data[0, 0] == (short)_type ? _factory(data, 0) as T : null;
                     if (app != null)
                         _applications[key] = app;
                     return app;
