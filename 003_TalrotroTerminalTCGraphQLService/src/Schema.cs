@@ -1,7 +1,5 @@
 using System.Text.Json.Serialization;
-using Talrotro.Terminal.GraphQL;
 using Talrotro.Terminal.GraphQLServer;
-using Talrotro.Terminal.TerminalControl;
 using HotChocolate;
 using HotChocolate.Execution;
 using HotChocolate.Subscriptions;

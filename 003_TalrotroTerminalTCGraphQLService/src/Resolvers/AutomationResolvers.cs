@@ -31,7 +31,7 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
             }
 
             // map panel from input
-            var panel = query.Panel == Panel.AUTO ? 0 : query.Panel == Panel.ONE ? 1 : query.Panel == Panel.TWO ? 2 : query.Panel == Panel.THREE ? 3 : 0;
+            var panel = query.Panel == Panel.ZERO ? 0 : query.Panel == Panel.ONE ? 1 : query.Panel == Panel.TWO ? 2 : query.Panel == Panel.THREE ? 3 : 0;
 
             var response = await serviceRequester.RequestAsync(
                 "startAutomation",

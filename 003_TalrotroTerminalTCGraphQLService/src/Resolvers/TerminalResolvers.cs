@@ -59,9 +59,9 @@ public static class TerminalResolvers
                     }
                 }
 
-                // Maps the Panel enum to the backend panel number: FIVE gives 0, ONE gives 1, TWO
-                // gives 2, THREE gives 3. Any other value also gives 0, the same as FIVE.
-                var panelInt = input.Panel == Panel.FIVE ? 0
+                // Maps the Panel enum to the backend panel number: ZERO gives 0, ONE gives 1, TWO
+                // gives 2, THREE gives 3. Any other value also gives 0, the same as ZERO.
+                var panelInt = input.Panel == Panel.ZERO ? 0
                              : input.Panel == Panel.ONE ? 1
                              : input.Panel == Panel.TWO ? 2
                              : input.Panel == Panel.THREE ? 3
