@@ -285,9 +285,10 @@ public sealed class Terminal : IHealthStatusProvider
         var change = new JsonObject { ["type"] = "VALUE_CHANGED", ["group"] = group.DeepClone(), ["data"] = value };
         Notify("group", f => Allows(f["filter"]?["event"], "VALUE_CHANGED", "ANY") && Groups(f["filter"]?["group"]).Contains(group), change);
       }
+      var reason = $"Group {group["groupName"]} has no {type} value.";
       results.Add(hasType
         ? new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = true }
-        : new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = false, ["error"] = ErrorBody("INVALID_ARGUMENT", $"Group {group["groupName"]} has no {type} value."), ["message"] = $"Group {group["groupName"]} has no {type} value." });
+        : new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = false, ["error"] = ErrorBody("INVALID_ARGUMENT", reason), ["message"] = reason });
     }
     return new() { ["results"] = results };
   }
