@@ -46,6 +46,9 @@ public class QueryTests
     var refused = await server.DataAsync(query, auth: null);
     Assert.Equal("UNAUTHORIZED", refused.GetProperty("obdetixToken").GetProperty("category").GetString());
     Assert.Equal("UNAUTHORIZED", refused.GetProperty("idToken").GetProperty("category").GetString());
+
+    var bareScheme = await server.DataAsync(query, auth: "Bearer ");
+    Assert.Equal("UNAUTHORIZED", bareScheme.GetProperty("obdetixToken").GetProperty("category").GetString());
   }
 
   [Fact]

@@ -57,11 +57,13 @@ public static class Utils
   }
 
   /// <summary>
-  /// "Bearer abc" gives "abc" (the scheme in any case); a value without the scheme is kept whole.
+  /// "Bearer abc" gives "abc" (the scheme in any case), a bare "Bearer" an empty key; a value
+  /// without the scheme is kept whole.
   /// </summary>
   public static string ParseBearerString(string auth)
   {
     const string scheme = "Bearer ";
+    auth = auth.Trim() + " ";
     return auth.StartsWith(scheme, StringComparison.OrdinalIgnoreCase) ? auth[scheme.Length..].Trim() : auth.Trim();
   }
 
