@@ -15,6 +15,8 @@ using HotChocolate.Resolvers;
 using HotChocolate.Subscriptions;
 using HotChocolate.Types;
 
+using Microsoft.Extensions.DependencyInjection;
+
 using Serilog;
 
 namespace Talrotro.Terminal.TCGraphQLService;
@@ -76,6 +78,7 @@ public static class LaunchpadResolvers
     // Captured by both the unsubscribe function and the response callback; it stays 0 until the
     // service confirms, and an unsubscribe while it is 0 sends no request.
     int subId = 0;
+    bool closed = false;
 
     IServiceRequester? serviceRequester = context.Service<IServiceRequester>();
     if (serviceRequester == null)
@@ -83,11 +86,12 @@ public static class LaunchpadResolvers
 
     string apiKey = SubscriptionUtils.GetSubscriptionAuth(context);
     string? origin = Utils.GetOrigin(context);
-    IEventGateService? eventGate = context.Service<IEventGateService>();
+    IEventGateService? eventGate = context.Services.GetService<IEventGateService>();
 
     // Register the unsubscribe as early as possible, in case a TCAPI is locked while the request is still in progress.
     async Task unsubscribeFunc()
     {
+      closed = true;
       try
       {
         if (subId != 0)
@@ -140,6 +144,8 @@ public static class LaunchpadResolvers
           {
             // Stored first, so an unsubscribe that runs after the confirmation sends the real id.
             subId = jsonResponse.GetInt32("subscriptionId");
+            // An unsubscribe that ran before this acknowledgement had no id to send, so it runs again now.
+            if (closed) _ = unsubscribeFunc();
             /// HACK: Send Response Back to Query
             completionSource.TrySetResult(new GroupEvent()
             {
@@ -263,10 +269,9 @@ public static class LaunchpadResolvers
         }
       };
 
-      // Details are only set when an "error" object exists. The message is read from the result
-      // item itself, not from inside "error".
+      // Details are only set when an "error" object exists, with the message it carries.
       if (elem[i].IsObject("error")) {
-        var errorMessage = elem[i].GetPropString("message", "An unexpected error occurred.");
+        var errorMessage = elem[i].Get("error").GetPropString("message", "An unexpected error occurred.");
         result.Result.Details = errorMessage;
       }
 

@@ -22,7 +22,12 @@ namespace Talrotro.Terminal.TCGraphQLService.Tests;
 /// </summary>
 public sealed class ExampleServer : IAsyncDisposable
 {
-  public static async Task<ExampleServer> StartAsync(params string[] args)
+  public static Task<ExampleServer> StartAsync(params string[] args) => StartAsync(_ => { }, args);
+
+  /// <summary>
+  /// services may change the host's registrations, as a server that lacks one of them would have.
+  /// </summary>
+  public static async Task<ExampleServer> StartAsync(Action<IServiceCollection> services, params string[] args)
   {
     var requests = new List<(string, Dictionary<string, object?>)>();
     var app = ExampleHost.Build(args, builder =>
@@ -30,6 +35,7 @@ public sealed class ExampleServer : IAsyncDisposable
       builder.WebHost.UseTestServer();
       builder.Services.AddSingleton<IServiceRequester>(sp => new Recorder(
         new TerminalRequester(sp.GetRequiredService<TerminalStandIn.Terminal>(), sp.GetRequiredService<ITopicEventSender>()), requests));
+      services(builder.Services);
     });
     await app.StartAsync();
     return new ExampleServer(app, requests);

@@ -1,3 +1,6 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Talrotro.Terminal.GraphQLServer.Common.Services;
 using Xunit;
 
 namespace Talrotro.Terminal.TCGraphQLService.Tests;
@@ -15,10 +18,16 @@ public class SubscriptionTests
       (await ExampleServer.NextAsync(events))?.GetRawText());
   }
 
-  [Fact]
-  public async Task PublishMessage_ReachesSubscribersOfItsTopic()
+  [Theory]
+  [InlineData(true)]
+  [InlineData(false)]
+  public async Task PublishMessage_ReachesSubscribersOfItsTopic(bool withEventGate)
   {
-    await using var server = await ExampleServer.StartAsync();
+    await using var server = await ExampleServer.StartAsync(services =>
+    {
+      if (!withEventGate)
+        services.RemoveAll<IEventGateService>();
+    });
     var events = await server.SubscribeAsync("""subscription { subscribeMessages(topic: ["news"]) { topic sender content } }""");
     await server.DataAsync("""mutation { other: publishMessage(topic: ["sport"], content: "goal") { __typename } news: publishMessage(topic: ["sport", "news"], sender: "me", content: "hello") { ... on Result { succeeded } } }""");
 

@@ -288,7 +288,7 @@ public sealed class Terminal : IHealthStatusProvider
       var reason = $"Group {group["groupName"]} has no {type} value.";
       results.Add(hasType
         ? new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = true }
-        : new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = false, ["error"] = ErrorBody("INVALID_ARGUMENT", reason), ["message"] = reason });
+        : new JsonObject { ["group"] = group.DeepClone(), ["succeeded"] = false, ["error"] = ErrorBody("INVALID_ARGUMENT", reason) });
     }
     return new() { ["results"] = results };
   }

@@ -2,6 +2,7 @@ using Talrotro.Terminal.GraphQLServer.Common;
 using Talrotro.Terminal.GraphQLServer.Common.Extensions;
 using Talrotro.Terminal.GraphQLServer.Common.Services;
 using HotChocolate.Resolvers;
+using Microsoft.Extensions.DependencyInjection;
 using HotChocolate.Subscriptions;
 using Serilog;
 using System.Text.Json;
@@ -245,25 +246,27 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
         {
             // called subId and not requestId because it is the id returned by the service and not the request.
             int subId = 0;
+            bool closed = false;
 
             var requester = context.Service<IServiceRequester>();
             var logger = context.Service<ILogger>();
             string apiKey = SubscriptionUtils.GetSubscriptionAuth(context);
             string origin = Utils.GetOrigin(context);
-            var eventGate = context.Service<IEventGateService>();
+            var eventGate = context.Services.GetService<IEventGateService>();
 
             var sessionId = context.ArgumentValue<string>("sessionId");
             var filter = context.ArgumentValue<AutomationEventFilter>("filter");
 
             // This unsubscribe function will be called when this subscription is closed.
-            SubscriptionUtils.RegisterUnsubscribe(context, async () =>
+            Func<Task> unsubscribe = async () =>
             {
+                closed = true;
                 // subId is captured by reference from the enclosing method, so this closure sees
                 // the value written by the response callback, not the 0 it had at registration.
                 try
                 {
                     // Make sure at least one event was received. If none received yet there is no subId
-                    // and this is unecessary.
+                    // and this is unecessary; the acknowledgement runs this again when it arrives.
                     if (subId != 0)
                     {
                         var parameters = new (string, object)[]
@@ -295,7 +298,8 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
                 {
                     SubscriptionUtils.UnregisterUnsubscribe(context);
                 }
-            });
+            };
+            SubscriptionUtils.RegisterUnsubscribe(context, unsubscribe);
 
             // If the request throws an exception before completing the first response
             // i.e. if we don't find the subscription id, we need to complete the task
@@ -323,6 +327,8 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
                         {
                             // this is the response to the request. When and IF it arrives, it has the subscription ID needed to unsubscribe.
                             subId = json.GetInt32("subscriptionId");
+                            // An unsubscribe that ran before this acknowledgement had no id to send, so it runs again now.
+                            if (closed) _ = unsubscribe();
                             // The emitted AutomationEvent is an empty placeholder whose only
                             // purpose is to complete the subscription task; TrySetResult makes a
                             // repeated subscriptionId reply harmless.

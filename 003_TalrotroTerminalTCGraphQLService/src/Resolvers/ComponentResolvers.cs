@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using HotChocolate.Resolvers;
+using Microsoft.Extensions.DependencyInjection;
 using Serilog;
 using Talrotro.Terminal.GraphQLServer.Common;
 using Talrotro.Terminal.GraphQLServer.Common.Extensions;
@@ -184,17 +185,19 @@ public static class ComponentResolvers
         // Captured by both the unsubscribe closure and the response callback. Zero means no live
         // backend subscription, so unsubscribe then skips the backend call.
         int subId = 0;
+        bool closed = false;
         var requester = context.Service<IServiceRequester>();
         var logger = context.Service<Serilog.ILogger?>();
         var apiKey = SubscriptionUtils.GetSubscriptionAuth(context);
         var origin = Utils.GetOrigin(context);
-        var eventGate = context.Service<IEventGateService?>();
+        var eventGate = context.Services.GetService<IEventGateService>();
         async Task unsubscribe()
         {
+            closed = true;
             try
             {
-                // Covers an unsubscribe that runs before the acknowledgement arrives, or after the
-                // backend ended the stream with a null event.
+                // Covers an unsubscribe that runs before the acknowledgement arrives (it runs again
+                // then), or after the backend ended the stream with a null event.
                 if (subId != 0)
                 {
                     var data = await requester.RequestAsync("unsubscribeComponentEvents", [
@@ -244,6 +247,8 @@ public static class ComponentResolvers
                 if (responseData.IsNumber("subscriptionId"))
                 {
                     subId = responseData.GetInt32("subscriptionId");
+                    // An unsubscribe that ran before this acknowledgement had no id to send, so it runs again now.
+                    if (closed) _ = unsubscribe();
                     // The placeholder event with an empty CompId only completes the setup task; it
                     // is not a real component event.
                     completionSource.TrySetResult(new ComponentEvent { CompId = "" });

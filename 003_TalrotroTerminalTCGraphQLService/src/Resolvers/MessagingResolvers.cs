@@ -50,21 +50,23 @@ public static class MessagingResolvers
         out int requestId)
     {
         int subId = 0;
+        bool closed = false;
         // Resolved through GetService, so a missing logger gives null and logging is skipped.
         var logger = context.Services.GetService<Serilog.ILogger>();
         var requester = context.Service<IServiceRequester>();
         var apiKey = SubscriptionUtils.GetSubscriptionAuth(context);
         var origin = Utils.GetOrigin(context);
-        var eventGate = context.Service<IEventGateService?>();
+        var eventGate = context.Services.GetService<IEventGateService>();
         var topic = context.ArgumentValue<List<string>>("topic");
         var filter = context.ArgumentValue<MessageFilter?>("filter");
         var completionSource = new TaskCompletionSource<object>();
         async Task unsubscribe()
         {
+            closed = true;
             try
             {
-                // subId stays zero until the acknowledgement arrives, and resets to zero when the
-                // backend sends a null message.
+                // subId stays zero until the acknowledgement arrives (which runs this again), and
+                // resets to zero when the backend sends a null message.
                 if (subId != 0)
                 {
                     var data = await requester.RequestAsync("unsubscribeMessages", [
@@ -110,6 +112,8 @@ public static class MessagingResolvers
                 if (responseData.IsNumber("subscriptionId"))
                 {
                     subId = responseData.GetInt32("subscriptionId");
+                    // An unsubscribe that ran before this acknowledgement had no id to send, so it runs again now.
+                    if (closed) _ = unsubscribe();
                     // Placeholder result that only signals the subscription is active; it carries
                     // no message data.
                     completionSource.TrySetResult(new Message { Topic = "", Content = "" });
