@@ -52,7 +52,7 @@ namespace Talrotro.SmartClient.RemoteServices
             string path = SmartHost.Service.GetMetadataFile(_id, version._id);
             // The returned reader wraps an open file stream; the caller must dispose it to release
             // the file.
-            return XmlReader.Create(File.OpenRead(path));
+            return XmlReader.Create(File.OpenRead(path), new XmlReaderSettings { CloseInput = true });
         }
 
         /// <summary>

@@ -23,13 +23,21 @@ namespace Talrotro.SmartClient.RemoteServices
             if (onGetImageById == null)
                 return;
 
-            // Runs on a pool thread, so the callback is not on the caller's thread and exceptions
-            // there are unhandled.
+            // Runs on a pool thread, so the callback is not on the caller's thread; a failed call
+            // reaches it as a failed result.
             ThreadPool.QueueUserWorkItem(o =>
             {
                 string iconPath, errorMessage;
 
-                SmartHost.Service.GetImageById(imageId, out iconPath, out errorMessage);
+                try
+                {
+                    SmartHost.Service.GetImageById(imageId, out iconPath, out errorMessage);
+                }
+                catch (Exception error)
+                {
+                    iconPath = null;
+                    errorMessage = error.Message;
+                }
 
                 var imageResult = GetImageByIdResult(iconPath, errorMessage);
 
@@ -66,7 +74,16 @@ namespace Talrotro.SmartClient.RemoteServices
             {
                 string[] iconPaths, errorMessages;
 
-                SmartHost.Service.GetImageByIdBulk(imageIds, out iconPaths, out errorMessages);
+                try
+                {
+                    SmartHost.Service.GetImageByIdBulk(imageIds, out iconPaths, out errorMessages);
+                }
+                catch (Exception error)
+                {
+                    // Each requested image fails with the call's error.
+                    iconPaths = new string[imageIds.Length];
+                    errorMessages = Array.ConvertAll(imageIds, delegate(uint id) { return error.Message; });
+                }
 
                 var imageResults = new List<GetImageByIdResult>();
 

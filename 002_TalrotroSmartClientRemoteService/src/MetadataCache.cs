@@ -97,11 +97,10 @@ namespace Talrotro.SmartClient.RemoteServices
         {
             using (var reader = new ReaderLock())
             {
-                // Each type is fetched once per cache instance. The result lists every cached
-                // ProgId, not just those of the requested type, because _byProgId is shared across
-                // types.
+                // Each type is fetched once per cache instance. _byProgId is shared across types, so
+                // only the entries of the requested type are listed.
                 if (!_loadedTypes.Contains(type)) LoadAllByType(reader, type);
-                return _byProgId.Values.Select(delegate(AppEntry entry) { return entry.Application; }).ToArray();
+                return _byProgId.Values.Where(delegate(AppEntry entry) { return entry.Application.AppType == type; }).Select(delegate(AppEntry entry) { return entry.Application; }).ToArray();
             }
         }
 
@@ -174,9 +173,8 @@ namespace Talrotro.SmartClient.RemoteServices
 
         public BlpVersion GetLatestVersion(Guid applicationId)
         {
-            // Throws IndexOutOfRangeException when the application has no versions, unlike
-            // GetLatestVersionData, which returns null.
-            return GetAppEntry(applicationId).Versions[0];
+            // Null when the application has no versions, like GetLatestVersionData.
+            return GetAppEntry(applicationId).Versions.FirstOrDefault();
         }
 
         public object[,] FindVersionData(Guid applicationId, Version version)
@@ -358,6 +356,7 @@ namespace Talrotro.SmartClient.RemoteServices
 
         public void Dispose()
         {
+            _service.Dispose();
         }
 
         #endregion

@@ -45,9 +45,7 @@ namespace Talrotro.SmartClient.RemoteServices
                 SmartHost.Service.GetConfigSetting<bool>(out useHFNProxy, "UseHFNProxy");
                 if (useHFNProxy)
                 {
-                uint port;
-                SmartHost.Service.GetConfigSetting<uint>(out port, "UserTerminal", "ProxyPort");
-                return new Uri("http://127.0.0.1:" + port);
+                return SmartHost.ProxyUrls.HFN;
                 }
                 return null;
             }

@@ -102,9 +102,8 @@ namespace Talrotro.SmartClient.RemoteServices
                         foreach (BlpApplication appInfo in appInfos)
                         {
                             var data = MetadataCache.GetData(appInfo);
-                            // The cache also returns the apps of other types loaded so far; they
-                            // are skipped.
-                            var app = appInfo.AppType == _type ? _factory(data, 0) as T : null;
+                            // The cache returns the apps of this type only.
+                            var app = _factory(data, 0) as T;
                             if (app != null)
                                 _applications[appInfo.ProgId.ToLower()] = app;
                         }

@@ -11,17 +11,24 @@ using Xunit;
 namespace Talrotro.SmartClient.RemoteServices.Tests
 {
     /// <summary>
-    /// Starts the host stand-in in the test process, with its deployment service on a free port.
+    /// Starts the host stand-in in the test process, with its deployment service on free ports.
     /// </summary>
     public sealed class HostFixture : IDisposable
     {
         public HostFixture()
         {
+            ConfigSettings.Instance.UserTerminal.ProxyPort = FreePort();
+            ConfigSettings.Instance.HFNProxyPort = FreePort();
+            SmartClientHost.Start();
+        }
+
+        private static uint FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            ConfigSettings.Instance.UserTerminal.ProxyPort = (uint)((IPEndPoint)listener.LocalEndpoint).Port;
+            var port = (uint)((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            SmartClientHost.Start();
+            return port;
         }
 
         public uint Port

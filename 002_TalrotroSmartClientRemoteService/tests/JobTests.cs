@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Talrotro.SmartClient.Hosting;
 using Talrotro.SmartClient.RemoteServices.Deployment;
@@ -48,7 +49,7 @@ namespace Talrotro.SmartClient.RemoteServices.Tests
             var secure = new Uri("http://127.0.0.1:" + _host.Port);
             Assert.Equal(secure, SmartHost.ProxyUrls.Secure);
             Assert.Equal(new Uri("http://127.0.0.1:28302"), SmartHost.ProxyUrls.Web);
-            Assert.Equal(new Uri("http://127.0.0.1:28303"), SmartHost.ProxyUrls.HFN);
+            Assert.Equal(new Uri("http://127.0.0.1:" + ConfigSettings.Instance.HFNProxyPort), SmartHost.ProxyUrls.HFN);
             Assert.Equal(secure, SmartHost.ServiceUrls.Root);
             Assert.Null(SmartHost.ServiceUrls.Proxy);
 
@@ -56,7 +57,7 @@ namespace Talrotro.SmartClient.RemoteServices.Tests
             try
             {
                 Assert.Equal(new Uri("http://sc.prod.example"), SmartHost.ServiceUrls.Root);
-                Assert.Equal(secure, SmartHost.ServiceUrls.Proxy);
+                Assert.Equal(SmartHost.ProxyUrls.HFN, SmartHost.ServiceUrls.Proxy);
                 // The fixed server's name resolves nowhere here: the catalogue comes through the proxy.
                 SmartHost.Applications.Refresh();
                 Assert.Equal(new[] { "Talrotro.Core" }, SmartHost.Applications.Packages.Select(a => a.ProgId));
@@ -170,6 +171,23 @@ namespace Talrotro.SmartClient.RemoteServices.Tests
             Assert.True(done.Task.Wait(Wait));
             Assert.True(done.Task.Result.Success);
             Assert.True(File.Exists(done.Task.Result.ImagePath));
+
+            // With the host gone, the callback still gets a failed result. In this process the
+            // library would keep the host's own object, so its connection is dropped too.
+            SmartClientHost.Stop();
+            typeof(SmartHost).GetField("_service", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            try
+            {
+                var failed = new TaskCompletionSource<GetImageByIdResult>();
+                SmartHost.GetImageById(2, failed.SetResult);
+                Assert.True(failed.Task.Wait(Wait));
+                Assert.False(failed.Task.Result.Success);
+                Assert.NotEmpty(failed.Task.Result.ErrorMessage);
+            }
+            finally
+            {
+                SmartClientHost.Start();
+            }
         }
     }
 }

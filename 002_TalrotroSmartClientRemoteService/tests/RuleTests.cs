@@ -33,6 +33,7 @@ namespace Talrotro.SmartClient.RemoteServices.Tests
             var applications = SmartHost.Applications;
             applications.Refresh();
             Assert.Equal(2, applications.WinTrv.Count());
+            Assert.Equal(new[] { "Talrotro.Core" }, MetadataCache.Current.GetApplications(Deployment.ApplicationType.Package).Select(a => a.ProgId));
             Assert.Equal(new[] { "Talrotro.Core" }, applications.Packages.Select(a => a.ProgId));
             Assert.Equal(new[] { "Talrotro.ExcelTools" }, applications.Excel.Select(a => a.ProgId));
             Assert.Null(applications.WinTrv["Talrotro.ExcelTools"]);

@@ -1,6 +1,6 @@
 // Stands in for the deployment web service that the desktop host's proxy reaches: answers its
 // three SOAP calls at /SmartClient/Deployment/v_2004_07_15.asmx on 127.0.0.1, also when asked
-// through that port as a proxy, from SmartClientHost.data.xml.
+// through the secure or HFN proxy port as a proxy, from SmartClientHost.data.xml.
 using System;
 using System.IO;
 using System.Linq;
@@ -21,9 +21,10 @@ namespace Talrotro.SmartClient.Hosting
         /// Proxied requests carry another host name, so the prefix takes any host; Mono then
         /// listens on every address of this machine.
         /// </summary>
-        public DeploymentEndpoint(uint port)
+        public DeploymentEndpoint(params uint[] ports)
         {
-            _listener.Prefixes.Add("http://*:" + port + "/");
+            foreach (uint port in ports)
+                _listener.Prefixes.Add("http://*:" + port + "/");
             _listener.Start();
             _listener.BeginGetContext(OnRequest, null);
         }

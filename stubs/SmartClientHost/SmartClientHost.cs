@@ -55,7 +55,7 @@ namespace Talrotro.SmartClient.Hosting
                 // IPC too; with a server channel registered, no client channel is loaded on demand.
                 if (_client == null)
                     ChannelServices.RegisterChannel(_client = new IpcClientChannel(new Hashtable { { "name", "ipc client" } }, null), false);
-                _deployment = new DeploymentEndpoint(ConfigSettings.Instance.UserTerminal.ProxyPort);
+                _deployment = new DeploymentEndpoint(ConfigSettings.Instance.UserTerminal.ProxyPort, ConfigSettings.Instance.HFNProxyPort);
                 _channel = new IpcServerChannel(new Hashtable { { "name", "ipc server" }, { "portName", ChannelName } }, null);
                 ChannelServices.RegisterChannel(_channel, false);
                 _provider = new ServiceProvider();
