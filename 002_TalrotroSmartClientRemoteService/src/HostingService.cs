@@ -200,7 +200,7 @@ namespace Talrotro.SmartClient.RemoteServices
             catch (MissingMethodException e)
             {
                 // the method is not supported by the running version of SmartClient
-                throw CreateSupportedException(e);
+                throw CreateNotSupportedException(e);
             }
         }
 
@@ -214,7 +214,7 @@ namespace Talrotro.SmartClient.RemoteServices
             catch (MissingMethodException error)
             {
                 // the method is not supported by the running version of SmartClient
-                throw CreateSupportedException(error);
+                throw CreateNotSupportedException(error);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Talrotro.SmartClient.RemoteServices
             catch (MissingMethodException error)
             {
                 // the method is not supported by the running version of SmartClient
-                throw CreateSupportedException(error);
+                throw CreateNotSupportedException(error);
             }
         }
 
@@ -265,14 +265,14 @@ namespace Talrotro.SmartClient.RemoteServices
             catch (MissingMethodException e)
             {
                 // the method is not supported by the running version of SmartClient
-                throw CreateSupportedException(e);
+                throw CreateNotSupportedException(e);
             }
         }
 
         /// <summary>
         /// Keeps the original exception as inner so the missing member name survives.
         /// </summary>
-        static NotSupportedException CreateSupportedException(Exception error)
+        static NotSupportedException CreateNotSupportedException(Exception error)
         {
             return new NotSupportedException("This method or property is not supported by the running version Talrotro", error);
         }

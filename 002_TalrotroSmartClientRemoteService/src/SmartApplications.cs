@@ -66,7 +66,7 @@ namespace Talrotro.SmartClient.RemoteServices
         {
             short type = (short)data[row, 0];
             // A negative type code would throw here, since only the upper bound is checked.
-            return type >= _factories.Length ? null : _factories[(int)type];
+            return type >= _factories.Length ? null : _factories[type];
         }
 
         /// <summary>
