@@ -137,7 +137,7 @@ namespace Talrotro.Terminal.TCGraphQLService
             }
             catch
             {
-                logger.Warning($"Cannot track SDK usage — failed to propagate info request to R+");
+                logger.Warning("Cannot track SDK usage — failed to propagate info request to R+");
             }
         }
     }

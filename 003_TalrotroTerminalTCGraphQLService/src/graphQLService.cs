@@ -116,7 +116,7 @@ public class TCServerInfo : ITCServerInfo
 public class TCServiceInfo(bool disableCatchAllPaths = false) : IServiceInfo
 {
   public static string AssemblyName => "Talrotro.Terminal.TCGraphQLService";
-  public string Id => TCServiceInfo.AssemblyName!;
+  public string Id => AssemblyName;
   public string Name => "TerminalConnect";
   public const int DisableCatchAllPathsFtamId = 13675;
   public const string CanonicalRoute = "/terminal_connect/v3";

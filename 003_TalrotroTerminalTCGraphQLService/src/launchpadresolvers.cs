@@ -57,7 +57,7 @@ public static class LaunchpadResolvers
         [
           ("apiKey", Utils.GetAuth(context)),
           ("origin", Utils.GetOrigin(context))!,
-          (("filter"), context.ArgumentValue<GroupFilter?>("filter"))!,
+          ("filter", context.ArgumentValue<GroupFilter?>("filter"))!,
           ("value", context.ArgumentValue<string>("value")),
           ("type", context.ArgumentValue<string>("type"))
         ], timeoutInMS: 30000);
@@ -82,7 +82,7 @@ public static class LaunchpadResolvers
 
     IServiceRequester? serviceRequester = context.Service<IServiceRequester>();
     if (serviceRequester == null)
-      throw new ApplicationException($"serviceRequester is null");
+      throw new ApplicationException("serviceRequester is null");
 
     string apiKey = SubscriptionUtils.GetSubscriptionAuth(context);
     string? origin = Utils.GetOrigin(context);
@@ -101,7 +101,7 @@ public static class LaunchpadResolvers
               ("apiKey", apiKey),
               ("origin", origin)!,
               ("subId", subId),
-            ], (string)"result", 30000);
+            ], "result", 30000);
           bool b = response.IsBoolean() && response.GetBoolean();
           s_logger.Information($"Unsubscribed from Group Events with result -> {b}");
         }

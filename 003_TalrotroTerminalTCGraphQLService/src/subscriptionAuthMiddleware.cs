@@ -51,7 +51,7 @@ public class SubscriptionAuthMiddleware : DefaultSocketSessionInterceptor
     ITerminalLockStateService? locks = session.Connection.HttpContext.RequestServices.GetService<ITerminalLockStateService>();
     if (locks?.IsLocked == true)
     {
-      return new ValueTask<ConnectionStatus>(ConnectionStatus.Reject($"Terminal is locked"));
+      return new ValueTask<ConnectionStatus>(ConnectionStatus.Reject("Terminal is locked"));
     }
 
     var payload = connectionInitMessage.As<ConnectionInitPayload>();

@@ -201,14 +201,14 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
                 var status = prop.Value.IsObject() ? prop.Value.GetPropStringOrNull("status") : null;
                 // Entries whose status is missing, is not an object, or is not a known
                 // ManifestStatus are skipped silently and do not fail the catalog.
-                if (Enum.TryParse<ManifestStatus>(status, out var result2))
+                if (Enum.TryParse<ManifestStatus>(status, out var manifestStatus))
                 {
                     newFunctions.Add(new()
                     {
                         Mnemonic = prop.Name.ToUpper(),
                         Description = prop.Value.IsObject() ? prop.Value.GetPropStringOrNull("description") : null,
                         Version = prop.Value.IsObject() ? prop.Value.GetPropString("defaultVersion", "1.0"): "1.0",
-                        Status = result2
+                        Status = manifestStatus
                     });
                 }
 
@@ -266,7 +266,7 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
                 try
                 {
                     // Make sure at least one event was received. If none received yet there is no subId
-                    // and this is unecessary; the acknowledgement runs this again when it arrives.
+                    // and this is unnecessary; the acknowledgement runs this again when it arrives.
                     if (subId != 0)
                     {
                         var parameters = new (string, object)[]
@@ -284,7 +284,7 @@ namespace Talrotro.Terminal.TCGraphQLService.Resolvers
                     }
                     else
                     {
-                        logger?.Information($"Unsubscribed from Automation Events");
+                        logger?.Information("Unsubscribed from Automation Events");
                     }
                 }
                 catch (Exception ex)
