@@ -10,10 +10,10 @@ using Xunit;
 namespace Talrotro.SmartClient.RemoteServices.Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on.
+    /// How the metadata cache, the typed collections, the hosting proxy and the image results behave.
     /// </summary>
     [Collection("Host")]
-    public class RuleTests
+    public class CacheAndProxyTests
     {
         [Fact]
         public void VersionsComeNewestFirstAndDuplicateNumbersCollapse()

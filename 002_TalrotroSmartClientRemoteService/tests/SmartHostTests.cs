@@ -12,15 +12,15 @@ using StandIn = Talrotro.SmartClient.Hosting.Remoting.HostAccess;
 namespace Talrotro.SmartClient.RemoteServices.Tests
 {
     /// <summary>
-    /// One test a job, through SmartHost as a client calls it.
+    /// Each feature of SmartHost, called as a client calls it.
     /// </summary>
     [Collection("Host")]
-    public class JobTests
+    public class SmartHostTests
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
         private readonly HostFixture _host;
 
-        public JobTests(HostFixture host)
+        public SmartHostTests(HostFixture host)
         {
             _host = host;
         }
